@@ -36,8 +36,8 @@ namespace AimCam
             Vector3 CamRotation = Function.Call<Vector3>(Hash.GET_GAMEPLAY_CAM_ROT);
             float z = CamRotation.Z * 0.0174532924F;
             float x = CamRotation.X * 0.0174532924F;
-            float cosPitch = (float)Math.Abs(Math.Cos((double)x));
-            Vector3 dir = new Vector3((float)(Math.Sin((double)z) * ((double)cosPitch)) * -1, (float)(Math.Cos((double)z) * ((double)cosPitch)), (float)Math.Sin((double)x));
+            float cosPitch = (float)Math.Abs(Math.Cos(x));
+            Vector3 dir = new Vector3((float)(Math.Sin(z) * cosPitch) * -1, (float)(Math.Cos(z) * cosPitch), (float)Math.Sin(x));
             dir.Normalize();
             float dist = 1000f;
 
