@@ -45,13 +45,11 @@ namespace AimCam
 
             if (result.DidHit)
             {
-                Vector3 HitCoords = result.HitPosition;
-                return HitCoords;
+                return result.HitPosition;
             }
             else
             {
-                Vector3 BackupCoords = CamCoords + (dir * dist);
-                return BackupCoords;
+                return CamCoords + (dir * dist);
             }
         }
 
